@@ -69,7 +69,7 @@ public class FacebookLoginProcess : NetworkProcess<FacebookLoginProcessParams>
     #region Overrides
 
     /// <summary>
-    /// Runs before the coroutine, so Parameters is never null inside it. The login handler is
+    /// Runs before the coroutine, so Parameters is never null inside it. The login handlers are
     /// removed again in OnDestroy.
     /// </summary>
     protected override void Initialize()
@@ -80,6 +80,7 @@ public class FacebookLoginProcess : NetworkProcess<FacebookLoginProcessParams>
         }
 
         tFacebook.OnLoginSuccessHandlers += OnFacebookLogin;
+        tFacebook.OnLoginFailureHandlers += OnFacebookLoginFailed;
     }
 
     protected override IEnumerator InternalCoroutine()
@@ -247,6 +248,7 @@ public class FacebookLoginProcess : NetworkProcess<FacebookLoginProcessParams>
     void OnDestroy()
     {
         tFacebook.OnLoginSuccessHandlers -= OnFacebookLogin;
+        tFacebook.OnLoginFailureHandlers -= OnFacebookLoginFailed;
     }
 
     #endregion
@@ -357,14 +359,15 @@ public class FacebookLoginProcess : NetworkProcess<FacebookLoginProcessParams>
     
     #region Event Handlers
     /// <summary>
-    /// Subscribed in Initialize through tFacebook.OnLoginSuccessHandlers.
+    /// Subscribed in Initialize through tFacebook.OnLoginSuccessHandlers and
+    /// tFacebook.OnLoginFailureHandlers.
     /// </summary>
     private void OnFacebookLogin()
     {
         _loginState = LoginState.Success;
     }
 
-    private void OnFacebookLoginFailed(Prime31.P31Error error)
+    private void OnFacebookLoginFailed(string error)
     {
         _loginState = LoginState.Fail;
     }

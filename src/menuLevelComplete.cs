@@ -479,10 +479,16 @@ public class menuLevelComplete : MonoBehaviour
 
     public void fShowFriendsList()
     {
+        mChallengeSelectVisible = false;
+        mContainerChallengeSelect.SetActive(false);
+        mContainerFriendsList.SetActive(true);
+        mContainerLevelCompleteStats.SetActive(false);
     }
 
     public void fHideFriendsList()
     {
+        mContainerFriendsList.SetActive(false);
+        mContainerLevelCompleteStats.SetActive(true);
     }
 
     /// <summary>

@@ -21,10 +21,12 @@ public class tFacebook
     public static event Action<string> OnLoginFailureHandlers;
     public static event Action OnReauthorizeSuccessHandlers;
     public static event Action<string> OnReauthorizeFailureHandlers;
-    /// <summary>
-    /// fInitialize never assigns OnLogoutHandlers. fLogout throws unless something has subscribed.
-    /// </summary>
     public static event Action OnLogoutHandlers;
+
+    /// <summary>
+    /// The launch link the SDK gave once init completed; empty until then.
+    /// </summary>
+    private static string mAppLaunchUrl = string.Empty;
 
     /// <summary>
     /// This differs from fPlatformSupportsFacebook, which also accepts the macOS editor.
@@ -55,6 +57,7 @@ public class tFacebook
         OnDialogFailedHandlers = (a) => { };
         OnShareDialogCompleteHandlers = (a) => { };
         OnShareDialogFailedHandlers = (a) => { };
+        OnLogoutHandlers = () => { };
 
         FB.Init(fOnInitComplete);
     }
@@ -65,6 +68,8 @@ public class tFacebook
     /// </summary>
     private static void fOnInitComplete()
     {
+        FB.GetDeepLink((result) => { mAppLaunchUrl = result.Text; });
+
         if (FB.IsLoggedIn)
         {
             OnLoginSuccessHandlers();
@@ -86,6 +91,7 @@ public class tFacebook
         OnDialogFailedHandlers = null;
         OnShareDialogCompleteHandlers = null;
         OnShareDialogFailedHandlers = null;
+        OnLogoutHandlers = null;
     }
 
     /// <summary>
@@ -166,11 +172,26 @@ public class tFacebook
 
     public static string fGetAppLaunchUrl()
     {
-        return string.Empty;
+        return mAppLaunchUrl;
     }
 
+    /// <summary>
+    /// Sends an app request with the options of tFacebookHelper.fDialogBuildOptions. The result
+    /// reaches the dialog events.
+    /// </summary>
     public static void fShowDialog(string dialogType, Dictionary<string, string> options)
     {
+        FB.AppRequest(options[tFacebookHelper.cTokenMessage], options[tFacebookHelper.cTokenTo].Split(new char[] {','}, StringSplitOptions.RemoveEmptyEntries), options[tFacebookHelper.cTokenData], options[tFacebookHelper.cTokenTitle], (result) =>
+        {
+            if (string.IsNullOrEmpty(result.Error))
+            {
+                fOnDialogComplete(result.Text);
+            }
+            else
+            {
+                fOnDialogFailed(result.Error);
+            }
+        });
     }
 
     //Login callbacks

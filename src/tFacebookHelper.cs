@@ -169,9 +169,9 @@ public static class tFacebookHelper
         var requestIds = targetUrl.Split(new string[]{tFacebookHelper.cTokenTypeIdSeparator}, System.StringSplitOptions.RemoveEmptyEntries);
         var requestComponents = requestIds[0].Split(new string[]{tFacebookHelper.cTokenRequestIds}, System.StringSplitOptions.RemoveEmptyEntries);
         // Ids are separated by the remaining percent escapes. For "request_ids%3D1%2C2", splitting
-        // after "request_ids" gives "%3D1%2C2", then "3D1" and "2C2". The escape's hex digits stay
-        // attached to each id.
-        var requests = requestComponents[1].Split(new string[]{tFacebookHelper.cTokenPercent}, System.StringSplitOptions.RemoveEmptyEntries);
+        // after "request_ids" gives "%3D1%2C2", then "3D1" and "2C2", whose escape hex digits are
+        // dropped to give "1" and "2".
+        var requests = requestComponents[1].Split(new string[]{tFacebookHelper.cTokenPercent}, System.StringSplitOptions.RemoveEmptyEntries).Select(r => r.Substring(2)).ToArray();
 
         var appId = urlParts[0];
         var accessToken = tokenDictionary[cTokenAccessToken];

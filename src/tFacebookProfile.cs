@@ -187,8 +187,7 @@ public class tFacebookProfile
     }
 
     /// <summary>
-    /// Each call appends to mFriends without clearing it, so repeated calls duplicate friends. Only
-    /// the first page of "data" is read.
+    /// Each answer replaces the friends of the one before. Only the first page of "data" is read.
     /// </summary>
     public void fDownloadFriends()
     {
@@ -208,6 +207,7 @@ public class tFacebookProfile
 
             var resultDictionary = Json.Deserialize(result.Text) as Dictionary<string, object>;
             var objectList = resultDictionary["data"] as List<object>;
+            mFriends.Clear();
 
             foreach (var friend in objectList)
             {

@@ -411,6 +411,11 @@ public class tGame : tGameBase
     mInventoryItemTable = new tInventoryItemTable();
     mRewardTable = new tRewardTable();
 
+    // The SDK wrappers are started before the profile manager subscribes to their events.
+    tFacebook.fInitialize();
+    tChartboost.fInitialize();
+    tGameCenter.fInitialize();
+
     mAudioManager = gameObject.AddComponent<tAudioManager>();
     mGateManager = gameObject.AddComponent<tGateManager>();
     mRequestManager = gameObject.AddComponent<tRequestManager>();
