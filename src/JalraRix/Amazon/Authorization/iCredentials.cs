@@ -1,0 +1,10 @@
+using JalraRix.Amazon.Implementation;
+
+namespace JalraRix.Amazon.Authorization
+{
+    public interface iCredentials
+    {
+        string AccessKeyID { get; }
+        string fSign(sStringToSign sts);
+    }
+}

@@ -1,0 +1,10 @@
+public class tBuffController
+{
+    public void fInitialize()
+    {
+    }
+
+    public void fUpdate()
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace nInput
+{
+    public static class tInput
+    {
+        public static void fInitialize()
+        {
+        }
+
+        public static void fUpdate()
+        {
+        }
+    }
+}

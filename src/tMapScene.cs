@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks the level map scene's script object.
+/// </summary>
+public class tMapScene : MonoBehaviour
+{
+}

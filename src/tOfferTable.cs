@@ -1,0 +1,6 @@
+public class tOfferTable
+{
+    public void fInitialize()
+    {
+    }
+}

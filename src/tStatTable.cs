@@ -1,0 +1,6 @@
+public class tStatTable
+{
+    public void fInitialize()
+    {
+    }
+}

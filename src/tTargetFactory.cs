@@ -1,0 +1,6 @@
+public class tTargetFactory
+{
+    public void fInitialize()
+    {
+    }
+}
