@@ -33,7 +33,7 @@ namespace JalraRix.PackageDownloader.Downloaders
         public IEnumerator fDownloadManifestAsync()
         {
             WWW www = new WWW(mBaseUrl + "manifest.json");
-            while (!www.isDone) yield return null;
+            yield return www;
             if (www.error != null) Error = www.error;
             else Manifest = tManifest.fParse(www.text);
         }
