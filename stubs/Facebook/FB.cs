@@ -135,10 +135,6 @@ public static class FB
             { "linkDescription", linkDescription }, { "picture", picture }, { "mediaSource", mediaSource },
             { "actionName", actionName }, { "actionLink", actionLink }, { "reference", reference }
         });
-        if (callback != null)
-        {
-            callback(new FBResult { Text = "{\"id\":\"" + UserId + "_" + Feeds.Count + "\"}" });
-        }
     }
 
     /// <summary>

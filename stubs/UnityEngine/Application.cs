@@ -63,11 +63,8 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) { mValues[key] = value; }
 
-        public static int GetInt(string key, int defaultValue = 0) { return fGet(key, defaultValue); }
 
-        public static void SetFloat(string key, float value) { mValues[key] = value; }
 
-        public static float GetFloat(string key, float defaultValue = 0f) { return fGet(key, defaultValue); }
 
         public static void SetString(string key, string value) { mValues[key] = value; }
 
@@ -75,7 +72,6 @@ namespace UnityEngine
 
         public static bool HasKey(string key) { return mValues.ContainsKey(key); }
 
-        public static void DeleteKey(string key) { mValues.Remove(key); }
 
         public static void Save() { }
 

@@ -226,8 +226,7 @@ namespace UnityEngine
 
         /// <summary>
         /// Calls the most derived method of that name (any access, no or one parameter) and returns
-        /// whether there was one. Exceptions are logged, as the engine does. A returned IEnumerator is
-        /// started as a coroutine.
+        /// whether there was one. Exceptions are logged, as the engine does.
         /// </summary>
         internal static bool fCall(object target, string name, object arg)
         {
@@ -235,8 +234,7 @@ namespace UnityEngine
             if (lMethod == null) return false;
             try
             {
-                IEnumerator lRoutine = lMethod.Invoke(target, lMethod.GetParameters().Length == 0 ? null : new object[] { arg }) as IEnumerator;
-                if (lRoutine != null) ((MonoBehaviour)target).StartCoroutine(lRoutine);
+                lMethod.Invoke(target, lMethod.GetParameters().Length == 0 ? null : new object[] { arg });
             }
             catch (Exception e)
             {

@@ -207,7 +207,7 @@ namespace UnityEngine
 
         internal Transform() { }
 
-        public Transform parent { get { return mParent; } set { SetParent(value); } }
+        public Transform parent { get { return mParent; } }
 
         public void SetParent(Transform parent)
         {
