@@ -892,6 +892,11 @@ public class menuLevelComplete : MonoBehaviour
         mSkipToEnd = true;
         mSkipAllButton.gameObject.SetActive(false);
         StopAllCoroutines();
+        // The rest of the count-up runs at once, so the meter's bars and icons end as the tally's.
+        while (mPointsToAdd > 0)
+        {
+            fCountUpPoints();
+        }
         scoreLabel.text = mTotalPointsEarned.ToString();
         playerCompletionTime = TimeSpan.FromMilliseconds(tGame.Instance.Scene.fGetLevelTime() * 1000f);
         playerTimeMinutes = playerCompletionTime.Minutes;
@@ -942,9 +947,8 @@ public class menuLevelComplete : MonoBehaviour
         {
             fAwardStarBonus();
         }
-        // Coin indicators are lit here even when mZCoinCollection is false and the coin row is
-        // hidden. The coin bonus can also add a goal in that case.
-        if (zCoinsCollected >= 1)
+        // As in the tally, coins count only when the coin row is shown (mZCoinCollection).
+        if (mZCoinCollection && zCoinsCollected >= 1)
         {
             zCoinIndicator1.spriteName = "guiZcoin";
             if (mzCoinPickupEffect)
@@ -952,7 +956,7 @@ public class menuLevelComplete : MonoBehaviour
                 Instantiate(mzCoinPickupEffect, new Vector3(zCoinIndicator1.transform.position.x, zCoinIndicator1.transform.position.y, zCoinIndicator1.transform.position.z - 1f), Quaternion.identity);
             }
         }
-        if (zCoinsCollected >= 2)
+        if (mZCoinCollection && zCoinsCollected >= 2)
         {
             zCoinIndicator2.spriteName = "guiZcoin";
             if (mzCoinPickupEffect)
@@ -960,7 +964,7 @@ public class menuLevelComplete : MonoBehaviour
                 Instantiate(mzCoinPickupEffect, new Vector3(zCoinIndicator2.transform.position.x, zCoinIndicator2.transform.position.y, zCoinIndicator2.transform.position.z - 1f), Quaternion.identity);
             }
         }
-        if (zCoinsCollected >= 3)
+        if (mZCoinCollection && zCoinsCollected >= 3)
         {
             zCoinIndicator3.spriteName = "guiZcoin";
             if (mzCoinPickupEffect)
@@ -968,7 +972,7 @@ public class menuLevelComplete : MonoBehaviour
                 Instantiate(mzCoinPickupEffect, new Vector3(zCoinIndicator3.transform.position.x, zCoinIndicator3.transform.position.y, zCoinIndicator3.transform.position.z - 1f), Quaternion.identity);
             }
         }
-        if (zCoinsCollected >= 4)
+        if (mZCoinCollection && zCoinsCollected >= 4)
         {
             zCoinIndicator4.spriteName = "guiZcoin";
             if (mzCoinPickupEffect)
@@ -976,7 +980,7 @@ public class menuLevelComplete : MonoBehaviour
                 Instantiate(mzCoinPickupEffect, new Vector3(zCoinIndicator4.transform.position.x, zCoinIndicator4.transform.position.y, zCoinIndicator4.transform.position.z - 1f), Quaternion.identity);
             }
         }
-        if (zCoinsCollected == 5)
+        if (mZCoinCollection && zCoinsCollected == 5)
         {
             zCoinIndicator5.spriteName = "guiZcoin";
             if (mzCoinPickupEffect)
@@ -984,7 +988,7 @@ public class menuLevelComplete : MonoBehaviour
                 Instantiate(mzCoinPickupEffect, new Vector3(zCoinIndicator5.transform.position.x, zCoinIndicator5.transform.position.y, zCoinIndicator5.transform.position.z - 1f), Quaternion.identity);
             }
         }
-        if (zCoinsCollected == 5)
+        if (mZCoinCollection && zCoinsCollected == 5)
         {
             fAwardZCoinBonus();
         }

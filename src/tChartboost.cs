@@ -53,13 +53,12 @@ public class tChartboost
         OnFinishMoreAppsHandlers = (a) => { };
 
         mPrevShownInterstitialLocation = null;
-        // The level-finish location is not pre-cached here. Its first show depends on a separate
-        // call to fCacheInterstitial.
         fCacheInterstitial(cInterstitialLocation_Default);
         fCacheInterstitial(cInterstitialLocation_Title);
         fCacheInterstitial(cInterstitialLocation_Leaderboard);
         fCacheInterstitial(cInterstitialLocation_Shop);
         fCacheInterstitial(cInterstitialLocation_SlotMachine);
+        fCacheInterstitial(cInterstitialLocation_LevelFinish);
     }
 
     /// <summary>

@@ -227,7 +227,11 @@ public class tMenuFramework : MonoBehaviour
         FacebookLoginProcess process = NetworkProcess.CreateProcess<FacebookLoginProcess>(gameObject);
         FacebookLoginProcessParams parameters = new FacebookLoginProcessParams();
         parameters.AskForLogin = true;
-        parameters.Success = (dialog, id, token) => tGame.Instance.GameServer.fFacebookSignIn(id, token);
+        parameters.Success = (dialog, id, token) =>
+        {
+            tGame.Instance.GameServer.fFacebookSignIn(id, token);
+            tGame.Instance.GameServer.fInitialize();
+        };
         StartCoroutine(process.RunCoroutine(parameters));
     }
 

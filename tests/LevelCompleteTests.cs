@@ -70,7 +70,7 @@ public class LevelCompleteTests : GameTest
     public void TallyOrSkipEndsOnTheResultsWithTheButtonsEnabled(bool skip)
     {
         // Act1 Level_10: 85 gems, 96 s, thresholds 2350/4700/7050/9400
-        menuLevelComplete m = fScreen("Act1_Level_10", 83.4f, 90, 3, 5, 3525, true);
+        menuLevelComplete m = fScreen("Act1_Level_10", 83.4f, 90, 3, 5, 5875, true);
         Engine.Step();
         Assert.False(fDone(m));
         Assert.True(fField<UIButton>(m, "mSkipAllButton").gameObject.activeSelf);
@@ -85,12 +85,8 @@ public class LevelCompleteTests : GameTest
         Assert.Equal("guiStar guiStar guiStar", fSprites(m, "starIndicator", 3));
         Assert.True(fField<GameObject>(m, "mZCoinContainerObject").activeSelf);
         Assert.Equal("guiZcoin guiZcoin guiZcoin guiZcoin guiZcoin", fSprites(m, "zCoinIndicator", 5));
-        Assert.Equal("3525", fText(m, "scoreLabel"));
-        if (!skip)
-        {
-            // the skip leaves the meter where the tally had got to
-            Assert.Equal("1 0.5 0 0 B", fMeter(m));
-        }
+        Assert.Equal("5875", fText(m, "scoreLabel"));
+        Assert.Equal("1 1 0.5 0 BS", fMeter(m));
         Assert.Equal("medal_platinum", fField<UISprite>(m, "medalSprite").spriteName);
         Assert.Equal("Platinum Medal!", fText(m, "medalAwardedLabel"));
         Assert.True(fField<UIButton>(m, "mButtonReplay").isEnabled && fField<UIButton>(m, "mFacebookButton").isEnabled);
@@ -98,16 +94,21 @@ public class LevelCompleteTests : GameTest
     }
 
     // Act1 Level_1: 40 gems, 60 s. Goals: time (floored), gems, all stars, 5 coins (only with the
-    // coin row, which needs gold before and a Level_15 medal).
+    // coin row, which needs gold before and a Level_15 medal), whether tallied or skipped.
     [Theory]
-    [InlineData(61f, 39, 2, 5, false, "medal_bronze_outline")]
-    [InlineData(60.9f, 39, 2, 4, true, "medal_bronze")]
-    [InlineData(60.9f, 40, 0, 0, true, "medal_silver")]
-    [InlineData(60.9f, 40, 3, 0, true, "medal_gold")]
-    [InlineData(60.9f, 40, 3, 5, true, "medal_platinum")]
-    public void MedalComesFromTheGoalsMet(float time, int gems, int stars, int coins, bool medal15, string medal)
+    [InlineData(61f, 39, 2, 5, false, false, "medal_bronze_outline")]
+    [InlineData(60.9f, 39, 2, 5, false, true, "medal_bronze")]
+    [InlineData(60.9f, 39, 2, 4, true, false, "medal_bronze")]
+    [InlineData(60.9f, 40, 0, 0, true, false, "medal_silver")]
+    [InlineData(60.9f, 40, 3, 0, true, false, "medal_gold")]
+    [InlineData(60.9f, 40, 3, 5, true, false, "medal_platinum")]
+    public void MedalComesFromTheGoalsMet(float time, int gems, int stars, int coins, bool medal15, bool skip, string medal)
     {
         menuLevelComplete m = fScreen("Act1_Level_1", time, gems, stars, coins, 0, medal15);
+        if (skip)
+        {
+            m.gameObject.SendMessage("fSkipTally");
+        }
         fRun(() => fDone(m));
         Assert.Equal(medal, fField<UISprite>(m, "medalSprite").spriteName);
         Assert.Equal(medal15 && coins > 0 ? "guiZcoin" : "guiZcoinOutline", fField<UISprite>(m, "zCoinIndicator1").spriteName);
@@ -209,7 +210,6 @@ public class LevelCompleteTests : GameTest
         ask.fOnYes();
         fRun(() => !ask.gameObject.activeSelf);
         Engine.Step();
-        tGame.Instance.GameServer.fInitialize();
         Engine.Step();
         Assert.Equal("777", tGame.Instance.GameServer.fGetUserId());
     }

@@ -14,18 +14,17 @@ public class WrapperTests : GameTest
         tChartboost.OnFinishInterstitialHandlers += (l) => log.Add("close " + l);
         tChartboost.OnCacheMoreAppsSuccessHandlers += (l) => log.Add("cache more " + l);
         tChartboost.OnFinishMoreAppsHandlers += (l) => log.Add("close more " + l);
-        foreach (string l in new[] { "default", "title", "leaderboard", "shop", "slotMachine" })
+        foreach (string l in new[] { "default", "title", "leaderboard", "shop", "slotMachine", "levelFinish" })
         {
             Assert.True(tChartboost.fHasCachedInterstitial(l));
         }
-        Assert.False(tChartboost.fHasCachedInterstitial(tChartboost.cInterstitialLocation_LevelFinish));
         tChartboost.fShowInterstitial("shop");
         tChartboost.fShowInterstitial(tChartboost.cInterstitialLocation_LevelFinish);
         tChartboost.fCacheMoreApps("more");
         tChartboost.fShowMoreApps("more");
         tChartboost.fShowMoreApps("more");
-        Assert.Equal(new[] { "cache shop", "close shop", "cache more more", "close more more" }, log);
-        Assert.True(tChartboost.fHasCachedInterstitial("shop"));
+        Assert.Equal(new[] { "cache shop", "close shop", "cache levelFinish", "close levelFinish", "cache more more", "close more more" }, log);
+        Assert.True(tChartboost.fHasCachedInterstitial("shop") && tChartboost.fHasCachedInterstitial(tChartboost.cInterstitialLocation_LevelFinish));
     }
 
     [Fact]
