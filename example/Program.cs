@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -47,7 +49,34 @@ public static class Program
         Console.WriteLine("Goals: " + stats.GoalGems + " gems, " + stats.GoalTime + " s");
         Console.WriteLine("Next life in: " + (game.TimeToNextLife ?? "full"));
 
+        if (args.Length > 5)
+        {
+            // the level's end: its gameplay fills the scene script's results and starts the screen
+            menuLevelComplete screen = new GameObject("LevelComplete").AddComponent<menuLevelComplete>();
+            tSceneScript results = game.Scene;
+            results.LevelTime = float.Parse(args[1], CultureInfo.InvariantCulture);
+            results.GemCount = int.Parse(args[2]);
+            int stars = int.Parse(args[3]);
+            results.Star1Collected = stars > 0;
+            results.Star2Collected = stars > 1;
+            results.Star3Collected = stars > 2;
+            results.ZCoinCollected = int.Parse(args[4]);
+            results.ScoreTotal = int.Parse(args[5]);
+            screen.fStartLevelComplete();
+            Engine.Run(() => fField<UIButton>(screen, "mButtonNext").isEnabled, 5000);
+            Console.WriteLine("Time: " + fField<UILabel>(screen, "playerTimeLabel").text);
+            Console.WriteLine("Gems: " + fField<UILabel>(screen, "gemCounter").text);
+            Console.WriteLine("Score: " + fField<UILabel>(screen, "scoreLabel").text);
+            Console.WriteLine("Medal: " + fField<UILabel>(screen, "medalAwardedLabel").text);
+        }
+
         Engine.Quit();
         return 0;
+    }
+
+    // a field of the screen, as the engine wired it
+    private static T fField<T>(menuLevelComplete screen, string name)
+    {
+        return (T)typeof(menuLevelComplete).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
     }
 }
