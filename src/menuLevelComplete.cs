@@ -992,7 +992,8 @@ public class menuLevelComplete : MonoBehaviour
         {
             fAwardZCoinBonus();
         }
-        fAwardMedal();
+        // fScoringComplete awards the medal, once, as after the tally.
+        mMedalAwarded = true;
         fScoringComplete();
     }
 

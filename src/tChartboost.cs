@@ -42,6 +42,8 @@ public class tChartboost
         Chartboost.didCloseInterstitial += fOnFinishInterstitialHandler;
         Chartboost.didCacheMoreApps += fOnCacheMoreAppsSuccessHandler;
         Chartboost.didCloseMoreApps += fOnFinishMoreAppsHandler;
+        Chartboost.didFailToLoadInterstitial += fOnCacheInterstitialFailureHandler;
+        Chartboost.didFailToLoadMoreApps += fOnCacheMoreAppsFailureHandler;
 
         // Assigning rather than adding drops every subscriber added before this call. Subscribe
         // only after initializing.
@@ -71,6 +73,8 @@ public class tChartboost
         Chartboost.didCloseInterstitial -= fOnFinishInterstitialHandler;
         Chartboost.didCacheMoreApps -= fOnCacheMoreAppsSuccessHandler;
         Chartboost.didCloseMoreApps -= fOnFinishMoreAppsHandler;
+        Chartboost.didFailToLoadInterstitial -= fOnCacheInterstitialFailureHandler;
+        Chartboost.didFailToLoadMoreApps -= fOnCacheMoreAppsFailureHandler;
 
         OnCacheInterstitialSuccessHandlers = null;
         OnCacheInterstitialFailureHandlers = null;
@@ -113,10 +117,6 @@ public class tChartboost
     {
     }
 
-    /// <summary>
-    /// The failure handlers below are never subscribed to an SDK event, so the failure events are
-    /// raised only if code calls them directly.
-    /// </summary>
     static private void fOnCacheInterstitialSuccessHandler(CBLocation location)
     {
         OnCacheInterstitialSuccessHandlers(location);

@@ -168,10 +168,10 @@ public static class tFacebookHelper
         // out of range.
         var requestIds = targetUrl.Split(new string[]{tFacebookHelper.cTokenTypeIdSeparator}, System.StringSplitOptions.RemoveEmptyEntries);
         var requestComponents = requestIds[0].Split(new string[]{tFacebookHelper.cTokenRequestIds}, System.StringSplitOptions.RemoveEmptyEntries);
-        // Ids are separated by the remaining percent escapes. For "request_ids%3D1%2C2", splitting
-        // after "request_ids" gives "%3D1%2C2", then "3D1" and "2C2", whose escape hex digits are
-        // dropped to give "1" and "2".
-        var requests = requestComponents[1].Split(new string[]{tFacebookHelper.cTokenPercent}, System.StringSplitOptions.RemoveEmptyEntries).Select(r => r.Substring(2)).ToArray();
+        // The ids follow "request_ids" escaped once ("%3D1%2C2") or, as the target URL's own query
+        // inside the link, with the comma escaped twice ("%3D1%252C2"). Both decode to "=1,2",
+        // which gives "1" and "2".
+        var requests = Uri.UnescapeDataString(Uri.UnescapeDataString(requestComponents[1])).Split(new char[]{'=', ','}, System.StringSplitOptions.RemoveEmptyEntries);
 
         var appId = urlParts[0];
         var accessToken = tokenDictionary[cTokenAccessToken];

@@ -90,7 +90,7 @@ public class tFacebookProfile
     }
 
     /// <summary>
-    /// On a Graph error, Populating stays true and OnProfileAcquired never fires.
+    /// On a Graph error, Populating is cleared and OnProfileAcquired does not fire.
     /// </summary>
     public void fPopulate(string id, bool downloadPicture, bool downloadFriends)
     {
@@ -106,6 +106,7 @@ public class tFacebookProfile
             if (!string.IsNullOrEmpty(result.Error))
             { 
                 Debug.LogError("tFacebookProfile.fPopulate - " + result.Error);
+                Populating = false;
                 return;
             }
             
@@ -168,21 +169,23 @@ public class tFacebookProfile
 
     public static IEnumerator fetchImageAtUrl(string url, Action<Texture2D> completionHandler)
     {
-        WWW www = new WWW(url);
-        yield return www;
-
-        if (www.error != null)
+        using (WWW www = new WWW(url))
         {
-            Debug.Log("Error attempting to load profile image: " + www.error);
+            yield return www;
 
-            if (completionHandler != null)
+            if (www.error != null)
             {
-                completionHandler(null);
+                Debug.Log("Error attempting to load profile image: " + www.error);
+
+                if (completionHandler != null)
+                {
+                    completionHandler(null);
+                }
             }
-        }
-        else if (completionHandler != null)
-        {
-            completionHandler(www.texture);
+            else if (completionHandler != null)
+            {
+                completionHandler(www.texture);
+            }
         }
     }
 

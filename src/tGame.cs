@@ -105,8 +105,10 @@ public class tGame : tGameBase
           if (mInstance == null) {
             throw new System.Exception("tGame.Instance - failed to find tGame component attached to GameObject [" + go.name + "]!");
           }
+        }
 
-          // also instantiate the message frame
+        // also instantiate the message frame, for a tGame found in the scene as for one made here
+        if (mInstance.MenuFramework == null) {
           GameObject uiRootObj = GameObject.Instantiate(Resources.Load(mUiRootPrefabPath)) as GameObject;
           if (uiRootObj == null) {
             throw new System.Exception("tGame.Instance - failed to instantiate prefab at [" + mUiRootPrefabPath + "]!");
@@ -114,10 +116,8 @@ public class tGame : tGameBase
 
           // The UI root is parented under the game object, so it survives scene loads along with
           // the DontDestroyOnLoad game object.
-          uiRootObj.transform.SetParent(go.transform);
+          uiRootObj.transform.SetParent(mInstance.transform);
 
-          // MenuFramework is only assigned on this creation path. A tGame found already in the
-          // scene keeps whatever MenuFramework it had.
           mInstance.MenuFramework = uiRootObj.GetComponentInChildren<tMenuFramework>();
           if (mInstance.MenuFramework == null) {
             throw new System.Exception("tGame.Instance - failed to find tMenuFramework component attached to GameObject [" + uiRootObj.name + "]!");
@@ -321,9 +321,11 @@ public class tGame : tGameBase
 
     mResetting = true;
 
-    // Stopping every coroutine also cancels any sign-in or wait-for-sign-in still running. The
-    // reset coroutine is started after the stop so it is not cancelled too.
+    // Stopping every coroutine also cancels any sign-in or wait-for-sign-in still running, and a
+    // hit effect's, so full speed is restored here. The reset coroutine is started after the stop
+    // so it is not cancelled too.
     StopAllCoroutines();
+    Time.timeScale = 1;
     StartCoroutine(fCoroutineSoftReset());
   }
 
@@ -458,7 +460,8 @@ public class tGame : tGameBase
       fSignInInternal();
     }
 
-    MenuFramework.DisableTransitionMenu();
+    // Through Instance, so a tGame the scene holds gets its message frame before it is used.
+    Instance.MenuFramework.DisableTransitionMenu();
   }
 
   protected override void Update() {
@@ -610,9 +613,9 @@ public class tGame : tGameBase
 
   private IEnumerator fCoroutineGameInitialize() {
     if (tFacebook.fIsSessionValid()) {
-      // With a valid social session, the loop waits for the profile id unless the network drops.
-      // Going offline leaves the loop with a possibly empty id.
-      while (Application.internetReachability != NetworkReachability.NotReachable && string.IsNullOrEmpty(mPlayer.FacebookProfile.fGetId())) {
+      // With a valid social session, the loop waits for the profile id unless the network drops
+      // or the profile request has failed. Either leaves the loop with a possibly empty id.
+      while (Application.internetReachability != NetworkReachability.NotReachable && string.IsNullOrEmpty(mPlayer.FacebookProfile.fGetId()) && mPlayer.FacebookProfile.Populating) {
         yield return null;
       }
 

@@ -20,6 +20,8 @@ public class FacebookTests : GameTest
         tFacebookUrl u = tFacebookHelper.fAppUrlDeserialize("fb123://authorize?access_token=TOKEN&expires_in=100&target_url=http%3A%2F%2Fexample%2F%3Frequest_ids%3D1%2C2%26ref%3Dnotif");
         Assert.Equal(new object[] { "fb123", true, true, "TOKEN" }, new object[] { u.AppId, u.Authenticated, u.Notification, u.AccessToken });
         Assert.Equal(new[] { "1", "2" }, u.RequestIds);
+        u = tFacebookHelper.fAppUrlDeserialize("fb1://authorize?access_token=T&target_url=x%3Frequest_ids%3D123%252C456%26ref%3Dnotif");
+        Assert.Equal(new[] { "123", "456" }, u.RequestIds);
         u = tFacebookHelper.fAppUrlDeserialize("fb1://authorize?access_token=T&target_url=x%3Frequest_ids%3D12%26ref%3Dfeed");
         Assert.Equal(new object[] { false, false, "12" }, new object[] { u.Authenticated, u.Notification, u.RequestIds.Single() });
         Assert.Same(tFacebookUrl.Empty, tFacebookHelper.fAppUrlDeserialize("fb1://authorize?x"));

@@ -48,13 +48,29 @@ public class GameTests : GameTest
         Assert.Equal(tLevelStats.tLevelId.Level_2, game.CurrentSceneStats.LevelId);
     }
 
-    [Fact]
-    public void TitleMenuSignsInOnlyWhenAsked()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void TitleMenuSignsInOnlyWhenAsked(bool facebookSession)
     {
+        // a Facebook session whose profile request fails: the Graph table has no "me"
+        FB.SessionOnInit = facebookSession;
         tGame game = fStart("TitleMenu");
         Assert.False(Engine.Run(game.fSignedIn, 200));
+        Assert.Equal(facebookSession, tFacebook.fIsSessionValid());
         game.fSignIn();
         Assert.True(Engine.Run(game.fSignedIn));
+    }
+
+    [Fact]
+    public void AGameTheSceneHoldsMakesItsMessageFrameToo()
+    {
+        Application.loadedLevelName = "TitleMenu";
+        tGame game = new GameObject("_Game").AddComponent<tGame>();
+        Engine.Step();
+        Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Exception"));
+        Assert.NotNull(game.MenuFramework);
+        Assert.Same(game, tGame.Instance);
     }
 
     [Fact]

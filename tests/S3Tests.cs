@@ -15,17 +15,21 @@ public class S3Tests : GameTest
         return sStringToSign.fCreate(method, url, headers, auth).ToString();
     }
 
-    [Fact]
-    public void GetSignsItsUrlWithAnExpiringQueryString()
+    [Theory]
+    [InlineData("/bucket/dir/key.png", "?")]
+    [InlineData("/bucket/dir/key.png?acl", "&")]
+    public void GetSignsItsUrlWithAnExpiringQueryString(string resource, string separator)
     {
         long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-        WWW w = S3.fGet(new tBasicCredentials("AKID", "secret"), "http://127.0.0.1:9/bucket/dir/key.png");
-        string[] query = w.url.Split('?', '&', '=');
-        Assert.Equal("http://127.0.0.1:9/bucket/dir/key.png AWSAccessKeyId AKID Expires", string.Join(" ", query, 0, 4));
-        long expires = long.Parse(query[4]);
+        string url = "http://127.0.0.1:9" + resource;
+        WWW w = S3.fGet(new tBasicCredentials("AKID", "secret"), url);
+        Assert.StartsWith(url + separator, w.url);
+        string[] query = w.url.Substring(url.Length + 1).Split('&', '=');
+        Assert.Equal("AWSAccessKeyId AKID Expires", string.Join(" ", query, 0, 3));
+        long expires = long.Parse(query[3]);
         Assert.InRange(expires, now + 299, now + 301);
-        byte[] hash = new HMACSHA1(Encoding.UTF8.GetBytes("secret")).ComputeHash(Encoding.UTF8.GetBytes("GET\n\n\n" + expires + "\n/bucket/dir/key.png"));
-        Assert.Equal(new[] { "Signature", Uri.EscapeDataString(Convert.ToBase64String(hash)) }, query.Skip(5));
+        byte[] hash = new HMACSHA1(Encoding.UTF8.GetBytes("secret")).ComputeHash(Encoding.UTF8.GetBytes("GET\n\n\n" + expires + "\n" + resource));
+        Assert.Equal(new[] { "Signature", Uri.EscapeDataString(Convert.ToBase64String(hash)) }, query.Skip(4));
     }
 
     [Fact]

@@ -14,6 +14,8 @@ public class WrapperTests : GameTest
         tChartboost.OnFinishInterstitialHandlers += (l) => log.Add("close " + l);
         tChartboost.OnCacheMoreAppsSuccessHandlers += (l) => log.Add("cache more " + l);
         tChartboost.OnFinishMoreAppsHandlers += (l) => log.Add("close more " + l);
+        tChartboost.OnCacheInterstitialFailureHandlers += (l) => log.Add("failed " + l);
+        tChartboost.OnCacheMoreAppsFailureHandlers += (l) => log.Add("failed more " + l);
         foreach (string l in new[] { "default", "title", "leaderboard", "shop", "slotMachine", "levelFinish" })
         {
             Assert.True(tChartboost.fHasCachedInterstitial(l));
@@ -25,6 +27,12 @@ public class WrapperTests : GameTest
         tChartboost.fShowMoreApps("more");
         Assert.Equal(new[] { "cache shop", "close shop", "cache levelFinish", "close levelFinish", "cache more more", "close more more" }, log);
         Assert.True(tChartboost.fHasCachedInterstitial("shop") && tChartboost.fHasCachedInterstitial(tChartboost.cInterstitialLocation_LevelFinish));
+        // offline no ad loads
+        Application.internetReachability = NetworkReachability.NotReachable;
+        log.Clear();
+        tChartboost.fShowInterstitial("title");
+        tChartboost.fCacheMoreApps("more");
+        Assert.Equal(new[] { "failed title", "close title", "failed more more" }, log);
     }
 
     [Fact]

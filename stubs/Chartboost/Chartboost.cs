@@ -1,4 +1,5 @@
-// Stand-in for the Chartboost ads SDK: ads cache at once; a shown ad is closed by the player at once.
+// Stand-in for the Chartboost ads SDK: ads cache at once (and fail to load offline); a shown ad is
+// closed by the player at once.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -11,6 +12,8 @@ namespace ChartboostSDK
         public static event Action<CBLocation> didCloseInterstitial;
         public static event Action<CBLocation> didCacheMoreApps;
         public static event Action<CBLocation> didCloseMoreApps;
+        public static event Action<CBLocation> didFailToLoadInterstitial;
+        public static event Action<CBLocation> didFailToLoadMoreApps;
 
         private static readonly HashSet<CBLocation> mInterstitials = new HashSet<CBLocation>();
         private static readonly HashSet<CBLocation> mMoreApps = new HashSet<CBLocation>();
@@ -26,13 +29,15 @@ namespace ChartboostSDK
             didCloseInterstitial = null;
             didCacheMoreApps = null;
             didCloseMoreApps = null;
+            didFailToLoadInterstitial = null;
+            didFailToLoadMoreApps = null;
             mInterstitials.Clear();
             mMoreApps.Clear();
         }
 
         public static void cacheInterstitial(CBLocation location)
         {
-            fCache(mInterstitials, location, didCacheInterstitial);
+            fCache(mInterstitials, location, didCacheInterstitial, didFailToLoadInterstitial);
         }
 
         public static bool hasInterstitial(CBLocation location)
@@ -48,7 +53,7 @@ namespace ChartboostSDK
 
         public static void cacheMoreApps(CBLocation location)
         {
-            fCache(mMoreApps, location, didCacheMoreApps);
+            fCache(mMoreApps, location, didCacheMoreApps, didFailToLoadMoreApps);
         }
 
         public static void showMoreApps(CBLocation location)
@@ -56,12 +61,18 @@ namespace ChartboostSDK
             fShow(mMoreApps, location, didCloseMoreApps);
         }
 
-        private static void fCache(HashSet<CBLocation> cache, CBLocation location, Action<CBLocation> didCache)
+        /// <summary>No ad loads without a network.</summary>
+        private static void fCache(HashSet<CBLocation> cache, CBLocation location, Action<CBLocation> didCache, Action<CBLocation> didFail)
         {
-            cache.Add(location);
-            if (didCache != null)
+            Action<CBLocation> lAnswer = didFail;
+            if (Application.internetReachability != NetworkReachability.NotReachable)
             {
-                didCache(location);
+                cache.Add(location);
+                lAnswer = didCache;
+            }
+            if (lAnswer != null)
+            {
+                lAnswer(location);
             }
         }
 

@@ -10,9 +10,10 @@ namespace UnityEngine
 {
     /// <summary>
     /// The request runs at once on a background task: file:// URLs are read from disk, http(s) go
-    /// through HttpClient (POST when postData is given). isDone when it has ended.
+    /// through HttpClient (POST when postData is given). isDone when it has ended. Dispose
+    /// releases the answer.
     /// </summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         static readonly HttpClient mClient = new HttpClient();
         readonly Task mTask;
@@ -40,6 +41,8 @@ namespace UnityEngine
 
         /// <summary>A blank 1x1 texture: images are not decoded.</summary>
         public Texture2D texture { get { return new Texture2D(1, 1); } }
+
+        public void Dispose() { mBytes = null; }
 
         void fFetch(byte[] postData, Dictionary<string, string> headers)
         {

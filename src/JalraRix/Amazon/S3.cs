@@ -41,8 +41,9 @@ namespace JalraRix.Amazon
                                       };
             var stringToSign = sStringToSign.fCreate("GET", url, new Hashtable(headers), eAuthenticationMethod.RestUrlQueryString);
             var signiture = credentials.fSign(stringToSign);
-            // Base64 may contain '+', '/' and '=', so the signature is escaped.
-            url += string.Format("?AWSAccessKeyId={0}&Expires={1}&Signature={2}", credentials.AccessKeyID, headers[sStringToSign.cQueryExpires], Uri.EscapeDataString(signiture));
+            // Base64 may contain '+', '/' and '=', so the signature is escaped. A URL that already
+            // has a query, such as a subresource, gets the parameters after an '&'.
+            url += string.Format("{0}AWSAccessKeyId={1}&Expires={2}&Signature={3}", url.Contains("?") ? "&" : "?", credentials.AccessKeyID, headers[sStringToSign.cQueryExpires], Uri.EscapeDataString(signiture));
             // The pseudo header leaves the dictionary so it is not sent; the request goes out with
             // no extra headers.
             headers.Remove(sStringToSign.cQueryExpires);
