@@ -5,15 +5,15 @@ using UnityEngine;
 
 public class menuLevelComplete : MonoBehaviour
 {
-    private const string mNoMedalSprite = "medal_bronze_outline";
+    private const string cNoMedalSprite = "medal_bronze_outline";
 
-    private const string mBronzeMedalSprite = "medal_bronze";
+    private const string cBronzeMedalSprite = "medal_bronze";
 
-    private const string mSilverMedalSprite = "medal_silver";
+    private const string cSilverMedalSprite = "medal_silver";
 
-    private const string mGoldMedalSprite = "medal_gold";
+    private const string cGoldMedalSprite = "medal_gold";
 
-    private const string mPlatinumMedalSprite = "medal_platinum";
+    private const string cPlatinumMedalSprite = "medal_platinum";
     
     [WelteviaLayoutAttribute("Timing"),
      SerializeField]
@@ -654,13 +654,13 @@ public class menuLevelComplete : MonoBehaviour
     {
         if (mGoalsAchieved == 0)
         {
-            medalSprite.spriteName = mNoMedalSprite;
+            medalSprite.spriteName = cNoMedalSprite;
         }
         else if (mGoalsAchieved == 1)
         {
-            if (medalSprite.spriteName != mBronzeMedalSprite)
+            if (medalSprite.spriteName != cBronzeMedalSprite)
             {
-                medalSprite.spriteName = mBronzeMedalSprite;
+                medalSprite.spriteName = cBronzeMedalSprite;
                 mMedalAwardedPause = true;
                 StartCoroutine(fMedalAwardDelay());
                 if (mBronzeMedalAppearEffect)
@@ -673,9 +673,9 @@ public class menuLevelComplete : MonoBehaviour
         }
         else if (mGoalsAchieved == 2)
         {
-            if (medalSprite.spriteName != mSilverMedalSprite)
+            if (medalSprite.spriteName != cSilverMedalSprite)
             {
-                medalSprite.spriteName = mSilverMedalSprite;
+                medalSprite.spriteName = cSilverMedalSprite;
                 mMedalAwardedPause = true;
                 StartCoroutine(fMedalAwardDelay());
                 if (mSilverMedalAppearEffect)
@@ -686,9 +686,9 @@ public class menuLevelComplete : MonoBehaviour
         }
         else if (mGoalsAchieved == 3)
         {
-            if (medalSprite.spriteName != mGoldMedalSprite)
+            if (medalSprite.spriteName != cGoldMedalSprite)
             {
-                medalSprite.spriteName = mGoldMedalSprite;
+                medalSprite.spriteName = cGoldMedalSprite;
                 mMedalAwardedPause = true;
                 StartCoroutine(fMedalAwardDelay());
                 if (mGoldMedalAppearEffect)
@@ -699,9 +699,9 @@ public class menuLevelComplete : MonoBehaviour
         }
         else if (mGoalsAchieved == 4)
         {
-            if (medalSprite.spriteName != mPlatinumMedalSprite)
+            if (medalSprite.spriteName != cPlatinumMedalSprite)
             {
-                medalSprite.spriteName = mPlatinumMedalSprite;
+                medalSprite.spriteName = cPlatinumMedalSprite;
                 mMedalAwardedPause = true;
                 StartCoroutine(fMedalAwardDelay());
                 if (mPlatinumMedalAppearEffect)
@@ -840,25 +840,25 @@ public class menuLevelComplete : MonoBehaviour
         medalAwardedContainer.SetActive(true);
         medalAwardedLabel.font = tGameData.Instance.GetCurrentLanguageFont();
         medalAwardedDropLabel.font = tGameData.Instance.GetCurrentLanguageFont();
-        if (medalSprite.spriteName == mBronzeMedalSprite)
+        if (medalSprite.spriteName == cBronzeMedalSprite)
         {
             medalAwardedLabel.text = Localization.Localize("LevelComplete_BronzeAwarded");
             medalAwardedDropLabel.text = Localization.Localize("LevelComplete_BronzeAwarded");
             fPlayAwardCelebrationSFX(mMedalAwardedAudioClip);
         }
-        else if (medalSprite.spriteName == mSilverMedalSprite)
+        else if (medalSprite.spriteName == cSilverMedalSprite)
         {
             medalAwardedLabel.text = Localization.Localize("LevelComplete_SilverAwarded");
             medalAwardedDropLabel.text = Localization.Localize("LevelComplete_SilverAwarded");
             fPlayAwardCelebrationSFX(mMedalSilverAwardedAudioClip);
         }
-        else if (medalSprite.spriteName == mGoldMedalSprite)
+        else if (medalSprite.spriteName == cGoldMedalSprite)
         {
             medalAwardedLabel.text = Localization.Localize("LevelComplete_GoldAwarded");
             medalAwardedDropLabel.text = Localization.Localize("LevelComplete_GoldAwarded");
             fPlayAwardCelebrationSFX(mMedalGoldAwardedAudioClip);
         }
-        else if (medalSprite.spriteName == mPlatinumMedalSprite)
+        else if (medalSprite.spriteName == cPlatinumMedalSprite)
         {
             medalAwardedLabel.text = Localization.Localize("LevelComplete_PlatinumAwarded");
             medalAwardedDropLabel.text = Localization.Localize("LevelComplete_PlatinumAwarded");

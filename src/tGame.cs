@@ -13,8 +13,8 @@ public class tGame : tGameBase
 {
   // constants ////////////////////////////////////////////////////////////////
 
-  private const string mGamePrefabPath = "Prefabs/_Game";
-  private const string mUiRootPrefabPath = "Prefabs/Menus/UiRoot";
+  private const string cGamePrefabPath = "Prefabs/_Game";
+  private const string cUiRootPrefabPath = "Prefabs/Menus/UiRoot";
 
   /// <summary>
   /// The heartbeat period is in seconds of scaled game time, since it is decremented by
@@ -93,11 +93,11 @@ public class tGame : tGameBase
         if (mInstance == null) {
 
           // instantiate the prefab (which will run its Awake())
-          GameObject go = GameObject.Instantiate(Resources.Load(mGamePrefabPath)) as GameObject;
+          GameObject go = GameObject.Instantiate(Resources.Load(cGamePrefabPath)) as GameObject;
 
           // throw an exception if it failed
           if (go == null) {
-            throw new System.Exception("tGame.Instance - failed to instantiate prefab at [" + mGamePrefabPath + "]!");
+            throw new System.Exception("tGame.Instance - failed to instantiate prefab at [" + cGamePrefabPath + "]!");
           }
 
           // now we should have a valid instance
@@ -109,9 +109,9 @@ public class tGame : tGameBase
 
         // also instantiate the message frame, for a tGame found in the scene as for one made here
         if (mInstance.MenuFramework == null) {
-          GameObject uiRootObj = GameObject.Instantiate(Resources.Load(mUiRootPrefabPath)) as GameObject;
+          GameObject uiRootObj = GameObject.Instantiate(Resources.Load(cUiRootPrefabPath)) as GameObject;
           if (uiRootObj == null) {
-            throw new System.Exception("tGame.Instance - failed to instantiate prefab at [" + mUiRootPrefabPath + "]!");
+            throw new System.Exception("tGame.Instance - failed to instantiate prefab at [" + cUiRootPrefabPath + "]!");
           }
 
           // The UI root is parented under the game object, so it survives scene loads along with
