@@ -387,8 +387,8 @@ public class menuLevelComplete : MonoBehaviour
         mPointsToAdd = mTotalPointsEarned;
         // The coin row is offered only if gold was earned here before and the act's Level_15 has
         // any medal.
-        tLevelStats.tMedal tMedal = tGame.Instance.Player.fLevelMedal(tGame.Instance.CurrentSceneStats.ActId, tLevelStats.tLevelId.Level_15);
-        if (tGame.Instance.Scene.fGetHasGottenGoldBefore() && tMedal != tLevelStats.tMedal.cNone)
+        tLevelStats.tMedal finalLevelMedal = tGame.Instance.Player.fLevelMedal(tGame.Instance.CurrentSceneStats.ActId, tLevelStats.tLevelId.Level_15);
+        if (tGame.Instance.Scene.fGetHasGottenGoldBefore() && finalLevelMedal != tLevelStats.tMedal.cNone)
         {
             mZCoinCollection = true;
             mZCoinContainerObject.SetActive(true);
@@ -602,36 +602,36 @@ public class menuLevelComplete : MonoBehaviour
     /// </summary>
     private void fSetMeterValue()
     {
-        int fGetBronzeThreshold = tGame.Instance.CurrentSceneStats.fGetBronzeThreshold();
-        int fCalculateSilverThreshold = tGame.Instance.CurrentSceneStats.fCalculateSilverThreshold();
-        int fCalculateGoldThreshold = tGame.Instance.CurrentSceneStats.fCalculateGoldThreshold();
-        int fCalculatePlatinumThreshold = tGame.Instance.CurrentSceneStats.fCalculatePlatinumThreshold();
+        int bronzeThreshold = tGame.Instance.CurrentSceneStats.fGetBronzeThreshold();
+        int silverThreshold = tGame.Instance.CurrentSceneStats.fCalculateSilverThreshold();
+        int goldThreshold = tGame.Instance.CurrentSceneStats.fCalculateGoldThreshold();
+        int platinumThreshold = tGame.Instance.CurrentSceneStats.fCalculatePlatinumThreshold();
         // A bar's medal icon appears only once the score passes that bar's threshold. Each icon is
         // turned on in the next band up, and only platinum's in the last band.
-        if (currentScore <= fGetBronzeThreshold)
+        if (currentScore <= bronzeThreshold)
         {
-            mBronzeSlider.sliderValue = currentScore / (float)fGetBronzeThreshold;
+            mBronzeSlider.sliderValue = currentScore / (float)bronzeThreshold;
         }
-        else if (currentScore <= fCalculateSilverThreshold)
+        else if (currentScore <= silverThreshold)
         {
             mBronzeMeterMedal.gameObject.SetActive(true);
             mBronzeSlider.sliderValue = 1f;
-            mSilverSlider.sliderValue = (currentScore - fGetBronzeThreshold) / (float)(fCalculateSilverThreshold - fGetBronzeThreshold);
+            mSilverSlider.sliderValue = (currentScore - bronzeThreshold) / (float)(silverThreshold - bronzeThreshold);
         }
-        else if (currentScore <= fCalculateGoldThreshold)
+        else if (currentScore <= goldThreshold)
         {
             mSilverMeterMedal.gameObject.SetActive(true);
             mBronzeSlider.sliderValue = 1f;
             mSilverSlider.sliderValue = 1f;
-            mGoldSlider.sliderValue = (currentScore - fCalculateSilverThreshold) / (float)(fCalculateGoldThreshold - fCalculateSilverThreshold);
+            mGoldSlider.sliderValue = (currentScore - silverThreshold) / (float)(goldThreshold - silverThreshold);
         }
-        else if (currentScore <= fCalculatePlatinumThreshold)
+        else if (currentScore <= platinumThreshold)
         {
             mGoldMeterMedal.gameObject.SetActive(true);
             mBronzeSlider.sliderValue = 1f;
             mSilverSlider.sliderValue = 1f;
             mGoldSlider.sliderValue = 1f;
-            mPlatinumSlider.sliderValue = (currentScore - fCalculateGoldThreshold) / (float)(fCalculatePlatinumThreshold - fCalculateGoldThreshold);
+            mPlatinumSlider.sliderValue = (currentScore - goldThreshold) / (float)(platinumThreshold - goldThreshold);
         }
         else
         {
