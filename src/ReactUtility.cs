@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class ReactUtility : MonoBehaviour {
 
-	static AndroidJavaClass reactUtitlityClass = null;
+	static AndroidJavaClass reactUtilityClass = null;
 	
 	static ReactUtility instance = null;
 	/// <summary>
@@ -17,8 +17,8 @@ public class ReactUtility : MonoBehaviour {
 		}
 		instance = this;
 		DontDestroyOnLoad (this);
-		reactUtitlityClass = null;
-		reactUtitlityClass = new AndroidJavaClass("com.ixtavo.utility.AlertPlugin");
+		reactUtilityClass = null;
+		reactUtilityClass = new AndroidJavaClass("com.ixtavo.utility.AlertPlugin");
 	}
 	/// <summary>
 	/// Receives the pressed button as a string index: "0" opens leaderboards, "1" achievements,
@@ -39,7 +39,7 @@ public class ReactUtility : MonoBehaviour {
 	static bool alertShown = false;
 	public static void ShowAndroidGameAlert()
 	{
-		// reactUtitlityClass is created only in the kept instance's Start, so the plugin cannot be
+		// reactUtilityClass is created only in the kept instance's Start, so the plugin cannot be
 		// called before then.
 		if (instance == null)
 		{
@@ -55,7 +55,7 @@ public class ReactUtility : MonoBehaviour {
 		string msg = Localization.Localize("Leaderboards_Achievements");
 		string title = Localization.Localize("Leaderboards_Title");
 		string cancel = Localization.Localize("Button_Cancel");
-		reactUtitlityClass.CallStatic("showGooglePlayAlert", activity, googleAccount, title, msg, cancel);
+		reactUtilityClass.CallStatic("showGooglePlayAlert", activity, googleAccount, title, msg, cancel);
 	}
 	tMenuFramework mMenuFramework;
 	void Update () 
@@ -75,7 +75,7 @@ public class ReactUtility : MonoBehaviour {
 				{
 					AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 					AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-					reactUtitlityClass.CallStatic("hideGooglePlayAlert", activity);
+					reactUtilityClass.CallStatic("hideGooglePlayAlert", activity);
 				}
 				else if (Application.loadedLevelName == "TitleMenu" || 
 				         Application.loadedLevelName == "LevelMap" ||

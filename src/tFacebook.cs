@@ -237,7 +237,7 @@ public class tFacebook
         OnShareDialogCompleteHandlers(string.Empty);
     }
 
-    private static void fOnShareDialogFaield(string error)
+    private static void fOnShareDialogFailed(string error)
     {
         OnShareDialogFailedHandlers(error);
     }

@@ -35,7 +35,7 @@ public static class tFacebookHelper
     public const string cTokenTo = "to";    
     public const string cTokenRequestType = "RequestType";
     
-    public const string cTokenNotifiaction = "notif";
+    public const string cTokenNotification = "notif";
     public const string cTokenRequestIds = "request_ids";    
     public const string cTokenTargetUrl = "target_url";
 
@@ -176,7 +176,7 @@ public static class tFacebookHelper
         var appId = urlParts[0];
         var accessToken = tokenDictionary[cTokenAccessToken];
         // A notification is detected by "notif" appearing in the ref part after the separator.
-        var notification = (requestIds[1].IndexOf(cTokenNotifiaction) != -1);
+        var notification = (requestIds[1].IndexOf(cTokenNotification) != -1);
         // A link counts as authenticated only when it carries expires_in.
         var authenticated = tokenDictionary.ContainsKey(cTokenExpiresIn);
 

@@ -24,9 +24,9 @@ namespace JalraRix.Amazon
                                           { "X-Amz-Date", DateTime.UtcNow.ToString("R") }
                                       };
             var stringToSign = sStringToSign.fCreate("GET", url, new Hashtable(headers), eAuthenticationMethod.RestHttpHeader);
-            var signiture = credentials.fSign(stringToSign);
+            var signature = credentials.fSign(stringToSign);
             // Added after signing; Authorization is not part of the string to sign.
-            headers.Add("Authorization", string.Format("AWS {0}:{1}", credentials.AccessKeyID, signiture));
+            headers.Add("Authorization", string.Format("AWS {0}:{1}", credentials.AccessKeyID, signature));
             WWW wwwObject = new WWW(url, null, headers);
             return wwwObject;
         }
@@ -40,10 +40,10 @@ namespace JalraRix.Amazon
                                           { sStringToSign.cQueryExpires, ((long)expires.TotalSeconds).ToString() }
                                       };
             var stringToSign = sStringToSign.fCreate("GET", url, new Hashtable(headers), eAuthenticationMethod.RestUrlQueryString);
-            var signiture = credentials.fSign(stringToSign);
+            var signature = credentials.fSign(stringToSign);
             // Base64 may contain '+', '/' and '=', so the signature is escaped. A URL that already
             // has a query, such as a subresource, gets the parameters after an '&'.
-            url += string.Format("{0}AWSAccessKeyId={1}&Expires={2}&Signature={3}", url.Contains("?") ? "&" : "?", credentials.AccessKeyID, headers[sStringToSign.cQueryExpires], Uri.EscapeDataString(signiture));
+            url += string.Format("{0}AWSAccessKeyId={1}&Expires={2}&Signature={3}", url.Contains("?") ? "&" : "?", credentials.AccessKeyID, headers[sStringToSign.cQueryExpires], Uri.EscapeDataString(signature));
             // The pseudo header leaves the dictionary so it is not sent; the request goes out with
             // no extra headers.
             headers.Remove(sStringToSign.cQueryExpires);

@@ -160,7 +160,7 @@ namespace JalraRix.Amazon.Implementation
     static class tParse
     {
         static readonly string cVirtualHostStylePostfix = ".s3.amazonaws.com";
-        static readonly char[] cUrlPathSeperators = new char[] {'/'};
+        static readonly char[] cUrlPathSeparators = new char[] {'/'};
 
         public static void fUrl(string url, out string bucket, out string path, out string subresource)
         {
@@ -177,7 +177,7 @@ namespace JalraRix.Amazon.Implementation
             }
             else
             {
-                string[] parts = parsedUrl.AbsolutePath.TrimStart(new char[] {'/'}).Split(cUrlPathSeperators, 2,
+                string[] parts = parsedUrl.AbsolutePath.TrimStart(new char[] {'/'}).Split(cUrlPathSeparators, 2,
                                                                                            StringSplitOptions.RemoveEmptyEntries);
                 bucket = (parts.Length > 0) ? parts[0] : string.Empty;
                 path = (parts.Length > 1) ? parts[1] : string.Empty;
