@@ -17,7 +17,6 @@ public class ReactUtility : MonoBehaviour {
 		}
 		instance = this;
 		DontDestroyOnLoad (this);
-		reactUtilityClass = null;
 		reactUtilityClass = new AndroidJavaClass("com.ixtavo.utility.AlertPlugin");
 	}
 	/// <summary>
@@ -50,8 +49,7 @@ public class ReactUtility : MonoBehaviour {
 		AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 		
 
-		string googleAccount = string.Empty;
-		googleAccount = "Google Play";
+		string googleAccount = "Google Play";
 		string msg = Localization.Localize("Leaderboards_Achievements");
 		string title = Localization.Localize("Leaderboards_Title");
 		string cancel = Localization.Localize("Button_Cancel");

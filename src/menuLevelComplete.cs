@@ -497,7 +497,7 @@ public class menuLevelComplete : MonoBehaviour
     /// </summary>
     protected void Awake()
     {
-        mAudioSource = (gameObject.GetComponent(typeof(AudioSource)) as AudioSource);
+        mAudioSource = gameObject.GetComponent(typeof(AudioSource)) as AudioSource;
         bonusGemContainer.SetActive(false);
         bonusStarContainer.SetActive(false);
         bonusTimeContainer.SetActive(false);
@@ -806,7 +806,7 @@ public class menuLevelComplete : MonoBehaviour
     {
         if (tGame.Instance.Player.PlayerState.OutOfMagic)
         {
-            tGame.Instance.MenuFramework.fShowMiniLivesPurchaseMenu(base.gameObject, eMiniLivesMode.Play, true);
+            tGame.Instance.MenuFramework.fShowMiniLivesPurchaseMenu(gameObject, eMiniLivesMode.Play, true);
         }
         else
         {

@@ -98,7 +98,7 @@ public static class tFacebookHelper
     /// </summary>
     public static string fRequestUrlBuild(string[] requests)
     {
-        var result = string.Join(cRequestSeparator, (requests as string[]));
+        var result = string.Join(cRequestSeparator, requests);
         return result;
     }
 

@@ -439,14 +439,14 @@ public class tGame : tGameBase
     // The packaged build setting takes priority over the editor-local setting. With neither set, a
     // downloader that does nothing is used.
     if (tBuildConfig.cJalraRix_PackageBuilder_Build) {
-      return new JalraRix.PackageDownloader.Downloaders.tWwwPackageDownloader(JalraRix.PackageDownloader.tSettings.fCreate("The Sleeping Prince", "Release", "https://packages.example"));
+      return new tWwwPackageDownloader(tSettings.fCreate("The Sleeping Prince", "Release", "https://packages.example"));
     }
 
     if (tBuildConfig.cJalraRix_PackageDownloader_TestLocalInEditor && Application.isEditor) {
-      return new JalraRix.PackageDownloader.Downloaders.tWwwPackageDownloader(JalraRix.PackageDownloader.tSettings.fCreate("The Sleeping Prince", "Release", eKnownPackagesRootUrl.LocalBuildDirectory));
+      return new tWwwPackageDownloader(tSettings.fCreate("The Sleeping Prince", "Release", eKnownPackagesRootUrl.LocalBuildDirectory));
     }
 
-    return new JalraRix.PackageDownloader.Downloaders.tNullPackageDownloader();
+    return new tNullPackageDownloader();
   }
 
   protected override void Start() {
